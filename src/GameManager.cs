@@ -24,7 +24,7 @@ public class GameManager : MonoBehaviour {
     public Material playerMaterial;
 
     public PlayerController playerController;
-    public PlayerFollow player;
+    public PlayerController player;
     public EnemyController enemy1;
     public EnemyController enemy2;
     public EnemyController enemy3;

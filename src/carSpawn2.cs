@@ -1,0 +1,4 @@
+using UnityEngine;
+
+public class carSpawn2 : MonoBehaviour {
+}
