@@ -25,7 +25,7 @@ public static class Program
         {
             try
             {
-                Command(line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries));
+                Command(line);
             }
             catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
             {
@@ -34,14 +34,16 @@ public static class Program
         }
     }
 
-    static void Command(string[] words)
+    /// <summary>Does what one typed command says, as a player's tap, drag or key would.</summary>
+    public static void Command(string line)
     {
+        string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
         GameScene scene = GameScene.Current;
         GameManager game = scene.manager;
         switch (words.Length == 0 ? "" : words[0])
         {
             case "wait":
-                Engine.Run(float.Parse(words[1]));
+                Engine.Run(Number(words[1]));
                 break;
             case "name":
                 Tap(game, game.inputField.gameObject, () =>
@@ -75,7 +77,7 @@ public static class Program
                 Input.mouseHeld = true;
                 Input.mousePosition = centre;
                 Engine.Frame();
-                Input.mousePosition = centre + new Vector3(float.Parse(by[0]), float.Parse(by[1]), 0f);
+                Input.mousePosition = centre + new Vector3(Number(by[0]), Number(by[1]), 0f);
                 break;
             case "release":
                 Input.mouseHeld = false;
@@ -92,6 +94,8 @@ public static class Program
                 break;
         }
     }
+
+    static float Number(string word) => float.Parse(word, CultureInfo.InvariantCulture);
 
     /// <summary>A tap reaches a control that is up and not under the loading screen; it takes a frame.</summary>
     static void Tap(GameManager game, GameObject control, Action onTap)

@@ -8,10 +8,7 @@ using Xunit;
 // The engine stand-in's state is static, so the tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>
-/// The game's jobs, each played through the scene that the start builds: the UI calls that its
-/// controls make, mouse and key input, and frames.
-/// </summary>
+/// <summary>The game's jobs, played through the scene and the typed commands of the start.</summary>
 public class GameTests
 {
     public GameTests()
@@ -32,25 +29,16 @@ public class GameTests
     static GameManager Play()
     {
         GameManager game = Launch(2.6f);
-        game.StartGame();
+        Program.Command("play");
         Engine.Run(0.3f);
         return game;
     }
 
-    /// <summary>Presses at the screen's centre and moves by (dx, dy) pixels, holding.</summary>
-    static void Drag(float dx, float dy)
-    {
-        Input.mouseHeld = true;
-        Input.mousePosition = new Vector3(540f, 960f, 0f);
-        Engine.Frame();
-        Input.mousePosition += new Vector3(dx, dy, 0f);
-    }
-
     static void HoldB()
     {
-        Input.SetKey(KeyCode.B, true);
+        Program.Command("keydown B");
         Engine.Frame();
-        Input.SetKey(KeyCode.B, false);
+        Program.Command("keyup B");
     }
 
     static GameObject Drop(string tag, Vector3 position)
@@ -60,15 +48,9 @@ public class GameTests
         return thing;
     }
 
-    static bool Left(GameObject thing)
-    {
-        return GameObject.FindGameObjectsWithTag(thing.tag).Contains(thing);
-    }
+    static bool Left(GameObject thing) => GameObject.FindGameObjectsWithTag(thing.tag).Contains(thing);
 
-    static EnemyController[] Rivals(GameManager game)
-    {
-        return new[] { game.enemy1, game.enemy2, game.enemy3, game.enemy4, game.enemy5, game.enemy6, game.enemy7 };
-    }
+    static EnemyController[] Rivals(GameManager game) => new[] { game.enemy1, game.enemy2, game.enemy3, game.enemy4, game.enemy5, game.enemy6, game.enemy7 };
 
     [Fact]
     public void LaunchFillsTheBarThenShowsTheMenuWithTheSavedName()
@@ -94,13 +76,11 @@ public class GameTests
     public void NameIsSavedAndShownOverTheHoleAndAnEmptyFieldPutsItBack()
     {
         GameManager game = Launch(2.6f);
-        game.inputField.text = "Ann";
-        game.ChangePlayerName();
+        Program.Command("name Ann");
         Assert.Equal("Ann", game.player.nameText.text);
-        game = Launch(0.1f);
+        game = Launch(2.6f);
         Assert.Equal("Ann", game.player.nameText.text);
-        game.inputField.text = "";
-        game.ChangePlayerName();
+        Program.Command("name");
         Assert.Equal("Ann", game.inputField.text);
         Assert.Equal("Ann", Launch(0.1f).inputField.text);
     }
@@ -109,7 +89,7 @@ public class GameTests
     public void SwatchColoursThePlayersMaterial()
     {
         GameManager game = Launch(2.6f);
-        game.ChangePlayerColor(GameScene.Current.swatches[2]);
+        Program.Command("color 2");
         Assert.Equal(GameScene.Current.swatches[2].color, game.playerMaterial.color);
     }
 
@@ -119,7 +99,7 @@ public class GameTests
         GameManager game = Launch(2.6f);
         StringWriter console = new StringWriter();
         Console.SetOut(console);
-        game.StartGame();
+        Program.Command("play");
         Assert.True(game.gameplayPanel.activeSelf);
         Assert.False(game.mainPanel.activeSelf);
         Assert.All(Rivals(game), rival => Assert.True(rival.enabled));
@@ -142,14 +122,14 @@ public class GameTests
     public void DragMovesTheHoleWithTheFingerAtMost15UnitsASecondAndReleaseStopsIt()
     {
         GameManager game = Play();
-        // 1000 px right and down: the camera looks along -z, so screen right is -x and down is +z.
-        Drag(1000f, -1000f);
+        // Right and down on screen: the camera looks along -z, so that is -x and +z.
+        Program.Command("drag 1000 -1000");
         Engine.Run(1f);
         Vector3 moved = game.player.transform.position;
         Assert.InRange(moved.x, -15.1f, -14.5f);
         Assert.InRange(moved.z, 14.5f, 15.1f);
         Assert.Equal(315f, game.player.hole.eulerAngles.y, 1f);
-        Input.mouseHeld = false;
+        Program.Command("release");
         Engine.Frame();
         moved = game.player.transform.position;
         Engine.Run(0.5f);
@@ -202,8 +182,7 @@ public class GameTests
         GameManager game = Play();
         Transform cam = Camera.main.transform;
         game.player.transform.position = new Vector3(2.5f, 0f, 2.5f);
-        Vector3 target = new Vector3(2.5f, 3f, 14.5f);
-        Vector3 gap = target - cam.position;
+        Vector3 target = new Vector3(2.5f, 3f, 14.5f), gap = target - cam.position;
         Engine.Frame();
         Assert.Equal(0f, (gap / 2f - (target - cam.position)).magnitude, 4);
         Engine.Run(0.5f);
@@ -213,11 +192,10 @@ public class GameTests
     [Fact]
     public void RivalsWanderSwallowAndGrowWithKeyB()
     {
-        GameManager game = Play();
-        EnemyController[] rivals = Rivals(game);
+        EnemyController[] rivals = Rivals(Play());
         Vector3[] starts = rivals.Select(r => r.transform.position).ToArray();
         Engine.Run(20f);
-        Assert.All(rivals, r => Assert.NotEqual(starts[Array.IndexOf(rivals, r)], r.transform.position));
+        Assert.All(rivals, r => Assert.DoesNotContain(r.transform.position, starts));
         Assert.Contains(rivals, r => r.score > 0);
         int[] scores = rivals.Select(r => r.score).ToArray();
         HoldB();
@@ -254,16 +232,17 @@ public class GameTests
     public void RoundsEliminateTheLastPlacedHideRowsAndLeaveAWinner()
     {
         GameManager game = Play();
+        EnemyController[] rivals = Rivals(game);
         game.player.score = 999;
         game.player.ScaleUp();
         Engine.Run(59.6f);
-        Assert.All(Rivals(game), r => Assert.True(r.gameObject.activeSelf));
+        Assert.All(rivals, r => Assert.True(r.gameObject.activeSelf));
         Engine.Run(0.5f);
-        EnemyController rival = Rivals(game).Single(r => !r.gameObject.activeSelf);
-        Assert.Equal(Rivals(game).Min(r => r.score), rival.score);
+        EnemyController rival = rivals.Single(r => !r.gameObject.activeSelf);
+        Assert.Equal(rivals.Min(r => r.score), rival.score);
         Assert.Equal(rival.nameText.text + " Eliminated", game.eliminatedText.text);
         Assert.True(game.eliminatedText.gameObject.activeInHierarchy);
-        Assert.False(game.dirImages[Array.IndexOf(Rivals(game), rival)].gameObject.activeSelf);
+        Assert.False(game.dirImages[Array.IndexOf(rivals, rival)].gameObject.activeSelf);
         Engine.Run(2f);
         Assert.False(game.eliminatedText.gameObject.activeInHierarchy);
         Assert.Equal("20", game.timerText.text);
@@ -320,14 +299,14 @@ public class GameTests
     {
         GameManager game = Play();
         Engine.Run(2f);
-        game.Pause();
+        Program.Command("pause");
         Assert.Equal(0f, Time.timeScale);
         Assert.True(game.pausePanel.activeSelf);
         Assert.False(game.gameplayPanel.activeSelf);
         string timer = game.timerText.text;
         Engine.Run(5f);
         Assert.Equal(timer, game.timerText.text);
-        game.Resume();
+        Program.Command("resume");
         Engine.Run(1f);
         Assert.Equal((int.Parse(timer) - 1).ToString(), game.timerText.text);
         Assert.True(game.gameplayPanel.activeSelf);
@@ -337,9 +316,8 @@ public class GameTests
     public void ReplaySkipsTheMenuOnceAndHomeShowsTheLoadingBarAndMenu()
     {
         Play().Replay();
-        GameManager game = Launch(0f);
         Engine.Frame();
-        game = GameScene.Current.manager;
+        GameManager game = GameScene.Current.manager;
         Assert.True(game.gameplayPanel.activeSelf);
         Assert.False(game.loadingPanel.activeSelf || game.mainPanel.activeSelf);
         game.Home();
