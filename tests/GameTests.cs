@@ -256,6 +256,7 @@ public class GameTests
         Assert.False(game.scoreText[2].transform.parent.gameObject.activeSelf);
         Engine.Run(22f);
         Assert.Equal("Winner", game.statusText.text);
+        Assert.False(game.player.enabled);
         Assert.Equal("1 - Guest123  1000", game.finalScoreTexts[0].text);
     }
 
