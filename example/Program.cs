@@ -121,7 +121,7 @@ public static class Program
         }
         else if (game.mainPanel.activeInHierarchy)
         {
-            Console.WriteLine("Menu: name [" + game.inputField.text + "], colours 0-" + (scene.swatches.Length - 1) + ", Play");
+            Console.WriteLine("Menu: name [" + game.inputField.text + "], colours 0-" + (scene.swatches.Length - 1) + " (now " + game.playerMaterial.color + "), Play");
         }
         if (game.gameplayPanel.activeInHierarchy)
         {
@@ -138,7 +138,7 @@ public static class Program
                 RectTransform arrow = game.dirImages[i];
                 if (arrow.gameObject.activeInHierarchy)
                 {
-                    Console.WriteLine("  Arrow " + arrowDirections[(int)arrow.eulerAngles.z / 90] + " to " + game.enemyTransforms[i].gameObject.name
+                    Console.WriteLine("  Arrow at " + arrow.eulerAngles.z + " degrees (" + arrowDirections[(int)arrow.eulerAngles.z / 90] + ") to " + game.enemyTransforms[i].gameObject.name
                         + " at (" + arrow.position.x.ToString("0") + ", " + arrow.position.y.ToString("0") + ")");
                 }
             }
