@@ -37,7 +37,7 @@ public static class Program
     /// <summary>Does what one typed command says, as a player's tap, drag or key would.</summary>
     public static void Command(string line)
     {
-        string[] words = line.Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+        string[] words = line.Split(' ', 2, StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
         GameScene scene = GameScene.Current;
         GameManager game = scene.manager;
         switch (words.Length == 0 ? "" : words[0])
@@ -88,6 +88,8 @@ public static class Program
                 break;
             case "show":
                 Show(scene);
+                break;
+            case "":
                 break;
             default:
                 Console.WriteLine("? " + string.Join(" ", words));

@@ -9,7 +9,7 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>The game's jobs, played through the scene and the typed commands of the start.</summary>
-public class GameTests
+public class GameTests : IDisposable
 {
     public GameTests()
     {
@@ -18,6 +18,8 @@ public class GameTests
         Input.SetKey(KeyCode.B, false);
         SceneManager.AddScene(GameScene.Name, GameScene.Build);
     }
+
+    public void Dispose() => File.Delete(PlayerPrefs.path);
 
     static GameManager Launch(float seconds)
     {
