@@ -20,6 +20,7 @@ public class GameScene
     public GameObject pauseButton;
     public GameObject resumeButton;
     public Image[] swatches;
+    public EnemyController[] rivals;
 
     static readonly string[] rivalNames = { "Max", "Leo", "Mia", "Zoe", "Sam", "Ivy", "Kai" };
     static readonly Color[] swatchColors = { new Color(1f, 0.2f, 0.2f), new Color(0.2f, 0.8f, 0.2f), new Color(0.2f, 0.4f, 1f), Color.yellow };
@@ -54,7 +55,7 @@ public class GameScene
         {
             Make("Point", route, Around(i * 45f, 30f));
         }
-        EnemyController[] rivals = new EnemyController[rivalNames.Length];
+        rivals = new EnemyController[rivalNames.Length];
         for (int i = 0; i < rivals.Length; i++)
         {
             body = Contestant(rivalNames[i], Around((i + 1) * 45f, 22f), typeof(NavMeshAgent), typeof(EnemyController));

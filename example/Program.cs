@@ -168,7 +168,7 @@ public static class Program
         Console.WriteLine("Town: " + GameObject.FindGameObjectsWithTag("Small").Length + " small, " + GameObject.FindGameObjectsWithTag("Medium").Length
             + " medium, " + GameObject.FindGameObjectsWithTag("Large").Length + " large objects left");
         Contestant(game.player.nameText, game.player.crown, game.player.score, game.statusText.text != "Gameover");
-        foreach (EnemyController rival in new[] { game.enemy1, game.enemy2, game.enemy3, game.enemy4, game.enemy5, game.enemy6, game.enemy7 })
+        foreach (EnemyController rival in scene.rivals)
         {
             Contestant(rival.nameText, rival.crown, rival.score, rival.gameObject.activeSelf);
         }

@@ -52,8 +52,6 @@ public class GameTests : IDisposable
 
     static bool Left(GameObject thing) => GameObject.FindGameObjectsWithTag(thing.tag).Contains(thing);
 
-    static EnemyController[] Rivals(GameManager game) => new[] { game.enemy1, game.enemy2, game.enemy3, game.enemy4, game.enemy5, game.enemy6, game.enemy7 };
-
     [Fact]
     public void LaunchFillsTheBarThenShowsTheMenuWithTheSavedName()
     {
@@ -104,7 +102,7 @@ public class GameTests : IDisposable
         Program.Command("play");
         Assert.True(game.gameplayPanel.activeSelf);
         Assert.False(game.mainPanel.activeSelf);
-        Assert.All(Rivals(game), rival => Assert.True(rival.enabled));
+        Assert.All(GameScene.Current.rivals, rival => Assert.True(rival.enabled));
         Assert.True(game.player.enabled);
         Assert.Contains("loaded", console.ToString());
         Engine.Run(0.15f);
@@ -194,7 +192,8 @@ public class GameTests : IDisposable
     [Fact]
     public void RivalsWanderSwallowAndGrowWithKeyB()
     {
-        EnemyController[] rivals = Rivals(Play());
+        Play();
+        EnemyController[] rivals = GameScene.Current.rivals;
         Vector3[] starts = rivals.Select(r => r.transform.position).ToArray();
         Engine.Run(20f);
         Assert.All(rivals, r => Assert.DoesNotContain(r.transform.position, starts));
@@ -212,7 +211,7 @@ public class GameTests : IDisposable
         game.enemy3.ScaleUp();
         Assert.Equal("1 - Mia  2", game.scoreText[0].text);
         Assert.True(game.enemy3.crown.activeSelf);
-        Assert.Single(Rivals(game).Select(r => r.crown).Append(game.player.crown), crown => crown.activeSelf);
+        Assert.Single(GameScene.Current.rivals.Select(r => r.crown).Append(game.player.crown), crown => crown.activeSelf);
         Assert.Single(game.scoreText, row => row.color == Color.white && row.text.Contains("Guest123"));
     }
 
@@ -234,7 +233,7 @@ public class GameTests : IDisposable
     public void RoundsEliminateTheLastPlacedHideRowsAndLeaveAWinner()
     {
         GameManager game = Play();
-        EnemyController[] rivals = Rivals(game);
+        EnemyController[] rivals = GameScene.Current.rivals;
         game.player.score = 999;
         game.player.ScaleUp();
         Engine.Run(59.6f);
@@ -286,15 +285,15 @@ public class GameTests : IDisposable
         Assert.Equal("8 - Guest123  0", game.finalScoreTexts[7].text);
         Assert.Equal(Color.black, game.finalScoreTexts[7].color);
         Assert.False(game.player.enabled);
-        Assert.All(Rivals(game), rival => Assert.False(rival.enabled));
-        int[] scores = Rivals(game).Select(r => r.score).ToArray();
+        Assert.All(GameScene.Current.rivals, rival => Assert.False(rival.enabled));
+        int[] scores = GameScene.Current.rivals.Select(r => r.score).ToArray();
         Assert.False(game.gameoverPanel.activeSelf);
         Engine.Run(2f);
         Assert.True(game.gameoverPanel.activeSelf);
         Assert.False(game.homeButton.activeSelf);
         Engine.Run(4f);
         Assert.True(game.homeButton.activeSelf && game.replayButton.activeSelf);
-        Assert.Equal(scores, Rivals(game).Select(r => r.score));
+        Assert.Equal(scores, GameScene.Current.rivals.Select(r => r.score));
     }
 
     [Fact]
