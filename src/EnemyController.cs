@@ -130,7 +130,7 @@ public class EnemyController : MonoBehaviour {
                 }
                 else if (hit.collider.CompareTag(extraLarge))
                 {
-                    if (canEatLarge)
+                    if (canEatExtraLarge)
                         Hit(hit);
                 }
             }

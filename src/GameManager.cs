@@ -128,10 +128,10 @@ public class GameManager : MonoBehaviour {
 
     public void ChangePlayerName()
     {
-        // An empty field restores the saved name instead of saving a blank one.
+        // An empty field restores the saved name, or the default, instead of saving a blank one.
         if (inputField.text == string.Empty)
         {
-            inputField.text = PlayerPrefs.GetString("PlayerName");
+            inputField.text = PlayerPrefs.GetString("PlayerName", "Guest123");
         }
         else
         {
@@ -306,15 +306,21 @@ public class GameManager : MonoBehaviour {
         namesList[6] = enemy6.nameText.text;
         namesList[7] = enemy7.nameText.text;
 
-        // Selection sort by descending score, swapping names alongside so both arrays stay paired
-        // by index.
+        // Eliminated rivals are inactive and sort below everyone still in play, so a tie never
+        // leaves one at the index that the next round removes.
+        bool[] inPlay = { true, enemy1.gameObject.activeSelf, enemy2.gameObject.activeSelf,
+            enemy3.gameObject.activeSelf, enemy4.gameObject.activeSelf, enemy5.gameObject.activeSelf,
+            enemy6.gameObject.activeSelf, enemy7.gameObject.activeSelf };
+
+        // Selection sort by descending score, swapping names and inPlay alongside so the arrays
+        // stay paired by index.
         for (int i = 0; i < (scoreList.Length - 1); i++)
         {
             int index = i;
 
             for (int j = i + 1; j < scoreList.Length; j++)
             {
-                if (scoreList[j] > scoreList[index])
+                if (inPlay[j] != inPlay[index] ? inPlay[j] : scoreList[j] > scoreList[index])
                     index = j;
             }
             int smallerNumber = scoreList[index];
@@ -324,6 +330,10 @@ public class GameManager : MonoBehaviour {
             string tempName = namesList[index];
             namesList[index] = namesList[i];
             namesList[i] = tempName;
+
+            bool tempInPlay = inPlay[index];
+            inPlay[index] = inPlay[i];
+            inPlay[i] = tempInPlay;
         }
 
         foreach (var item in scoreText)

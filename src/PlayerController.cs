@@ -101,10 +101,10 @@ public class PlayerController : MonoBehaviour {
             moveVector.z = diff.y ;
 
             
-            // Turns the hole to face its velocity. A zero velocity gives the identity rotation,
-            // which is skipped so the hole keeps its last facing.
+            // Turns the hole to face its velocity. A zero velocity is skipped so the hole keeps its
+            // last facing.
             Quaternion q = Quaternion.LookRotation(rb.velocity);
-            if(q.eulerAngles != Vector3.zero)
+            if(rb.velocity != Vector3.zero)
             {
                 hole.eulerAngles = q.eulerAngles;
             }

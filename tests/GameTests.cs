@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.AI;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -160,6 +161,11 @@ public class GameTests : IDisposable
         AssertSwallowsFrom("Large", 81, player.transform, score => player.score = score, player.ScaleUp);
         AssertSwallowsFrom("Medium", 16, rival.transform, score => rival.score = score, rival.ScaleUp);
         AssertSwallowsFrom("Large", 61, rival.transform, score => rival.score = score, rival.ScaleUp);
+        // Out of town, an extra-large wall fills the left eye's sweep; the rival can't swallow it, so it doesn't head there.
+        rival.transform.position = new Vector3(1000f, 0f, 0f);
+        Drop("ExtraLarge", new Vector3(1000f, 0f, 10f)).transform.localScale = new Vector3(100f, 5f, 1f);
+        Engine.Run(2.5f);
+        Assert.True(rival.GetComponent<NavMeshAgent>().remainingDistance > 30f);
     }
 
     /// <summary>One point short of the threshold an object stays; at the threshold, the next is swallowed.</summary>
@@ -259,6 +265,27 @@ public class GameTests : IDisposable
         Assert.Equal("Winner", game.statusText.text);
         Assert.False(game.player.enabled);
         Assert.Equal("1 - Guest123  1000", game.finalScoreTexts[0].text);
+    }
+
+    [Fact]
+    public void ARoundRemovesOneInPlayWhenItTiesWithAnEliminatedRival()
+    {
+        GameManager game = Launch(2.6f);
+        EnemyController[] rivals = GameScene.Current.rivals;
+        game.player.score = 999;
+        for (int i = 0; i < rivals.Length; i++)
+        {
+            // Far out of town, so they swallow nothing and keep the scores set here.
+            rivals[i].transform.position = new Vector3(1000f + 100f * i, 0f, 0f);
+            rivals[i].score = i < 2 ? 0 : 100;
+        }
+        Program.Command("play");
+        Engine.Run(60.3f);
+        Assert.False(rivals[0].gameObject.activeSelf);
+        rivals[5].score = 101;
+        game.ScoreAdded();
+        Engine.Run(22f);
+        Assert.False(rivals[1].gameObject.activeSelf);
     }
 
     [Fact]
