@@ -323,9 +323,9 @@ public class GameManager : MonoBehaviour {
                 if (inPlay[j] != inPlay[index] ? inPlay[j] : scoreList[j] > scoreList[index])
                     index = j;
             }
-            int smallerNumber = scoreList[index];
+            int tempScore = scoreList[index];
             scoreList[index] = scoreList[i];
-            scoreList[i] = smallerNumber;
+            scoreList[i] = tempScore;
 
             string tempName = namesList[index];
             namesList[index] = namesList[i];
