@@ -26,9 +26,7 @@ public class CamController : MonoBehaviour {
 
         // Covering half the remaining gap each frame makes the camera trail the player instead of
         // snapping to it.
-        Vector3 tp = Vector3.LerpUnclamped(m_Transform.position, targetPos, 0.5f);
-        
-        m_Transform.position = tp;
+        m_Transform.position = Vector3.LerpUnclamped(m_Transform.position, targetPos, 0.5f);
         
     }
 }

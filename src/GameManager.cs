@@ -475,8 +475,7 @@ public class GameManager : MonoBehaviour {
             // Keeps the arrow 2% inside the screen edge so it stays visible.
             pos.x = Mathf.Clamp(pos.x, 0.02f, 0.98f);
             pos.y = Mathf.Clamp(pos.y, 0.02f, 0.98f);
-            Vector3 posScreen = mainCamera.ViewportToScreenPoint(pos);
-            targetImage.position = posScreen;
+            targetImage.position = mainCamera.ViewportToScreenPoint(pos);
         }
     }
 

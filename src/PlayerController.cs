@@ -103,10 +103,9 @@ public class PlayerController : MonoBehaviour {
             
             // Turns the hole to face its velocity. A zero velocity is skipped so the hole keeps its
             // last facing.
-            Quaternion q = Quaternion.LookRotation(rb.velocity);
             if(rb.velocity != Vector3.zero)
             {
-                hole.eulerAngles = q.eulerAngles;
+                hole.eulerAngles = Quaternion.LookRotation(rb.velocity).eulerAngles;
             }
         }
         else if (Input.GetMouseButtonUp(0))
